@@ -121,7 +121,8 @@ namespace Pocket_Logbook
 
 		private void RecalcScrollBar()
 		{
-			m_scrollBar.Maximum = m_database.Records.Length - 1;
+			// Never below 0: an empty list would otherwise push the position to -1.
+			m_scrollBar.Maximum = Math.Max(m_database.Records.Length - 1, 0);
 			m_scrollBar.LargeChange = Math.Max(m_visibleCount - 1, 1);
 			// The bar is enabled, and kept in Controls, only when the trips do not fit; otherwise
 			// rows use the full width.
@@ -411,6 +412,7 @@ namespace Pocket_Logbook
 				int selIndex = SelectedItem;
 				m_database.DeleteRecord(SelectedRecord);
 				SelectedItem = Math.Min(selIndex, m_database.Records.Length - 1);
+				Invalidate();
 			}
 		}
 

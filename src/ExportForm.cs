@@ -356,8 +356,8 @@ namespace Pocket_Logbook
 			string file = (this.cmbExportLocation.SelectedIndex == 0) ?
 				Global.ProgramLocation : (string)this.cmbExportLocation.SelectedItem;
             // The personal folder was listed without its leading '\' (see ExportForm_Load), so it
-            // is restored here before building the path.
-            if (file == this.myDocs && !file.StartsWith("\\"))
+            // is restored here, where it had one, before building the path.
+            if (file == this.myDocs && Util.FileSystem.GetPersonalFolder().StartsWith("\\"))
             {
                 file = "\\" + file;
             }

@@ -1,0 +1,164 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Pocket_Logbook.Data;
+using Pocket_Logbook.Util;
+using Xunit;
+using Record = Pocket_Logbook.Data.Record;
+
+namespace Pocket_Logbook.Tests
+{
+	public class ScreenTests
+	{
+		[Fact]
+		public void TheFirstStartCreatesTheDatabaseAndTheNextFindsItsTrips()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm main = new MainForm();
+				Assert.True(File.Exists(Path.Combine(folder.Path, Database.DB_FILE)));
+				Record trip = TestFolder.Trip(main.Database, 1, 2);
+				TestFolder.Place(main.Database, "Home", false);
+				TestFolder.Call(main, "OnClosed", EventArgs.Empty);
+
+				MainForm again = new MainForm();
+				Assert.Equal(trip.ID, again.Database.Records.Single().ID);
+				Assert.Equal(trip.DateEnd, again.Database.Records.Single().DateEnd);
+				Assert.Equal("Home", again.Database.Locations.Single().Name);
+			}
+		}
+
+		[Fact]
+		public void TheEditorSavesANewTripWithItsTickedStopsAndChangesASavedOne()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm main = new MainForm();
+				Database db = main.Database;
+				Location home = TestFolder.Place(db, "Home", false);
+				Location office = TestFolder.Place(db, "Office", true);
+				Location shop = TestFolder.Place(db, "Shop", true);
+				Global.Settings.DefaultLocation = home.ID;
+
+				Record record = new Record();
+				record.DateStart = record.DateEnd = new DateTime(2024, 5, 2, 7, 50, 0);
+				NewEntry1Form form = new NewEntry1Form(main, record);
+				TestFolder.Field<TextBox>(form, "txtKmStart").Text = "1000";
+				TestFolder.Field<TextBox>(form, "txtKmEnd").Text = "1042";
+				TestFolder.Field<TimePicker>(form, "tpEnd").Hour = 9;
+				TestFolder.Field<ListView>(form, "lvVia").Items[2].Checked = false;
+				TestFolder.Call(form, "Next");
+
+				Record saved = db.ReadRecords().Single();
+				Assert.Equal(record.ID, saved.ID);
+				Assert.Equal(new DateTime(2024, 5, 2, 7, 45, 0), saved.DateStart);
+				Assert.Equal(new DateTime(2024, 5, 2, 9, 45, 0), saved.DateEnd);
+				Assert.Equal(42, saved.KmEnd - saved.KmStart);
+				Assert.Equal(home.ID, saved.OriginId);
+				Assert.Equal(new[] { office.ID }, db.Via(saved.ID));
+
+				NewEntry1Form edit = new NewEntry1Form(main, saved);
+				Assert.Equal("1042", TestFolder.Field<TextBox>(edit, "txtKmEnd").Text);
+				TestFolder.Field<ComboBox>(edit, "cmbDestination").SelectedIndex = 2;
+				TestFolder.Field<ListView>(edit, "lvVia").Items[0].Checked = true;
+				TestFolder.Call(edit, "Next");
+
+				Assert.Equal(shop.ID, db.ReadRecords().Single().DestinationId);
+				Assert.Equal(new[] { home.ID, office.ID }, db.Via(saved.ID));
+			}
+		}
+
+		[Fact]
+		public void TheTripsListShowsTheNewestFirst()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				Database db = new Database(folder.Path);
+				Record oldest = TestFolder.Trip(db, 0, 1);
+				TestFolder.Trip(db, 1, 2);
+				Record newest = TestFolder.Trip(db, 2, 3);
+
+				EntryListCtrl list = new EntryListCtrl(db);
+				Assert.Null(list.SelectedRecord);
+				list.SelectedItem = 0;
+				Assert.Equal(newest.ID, list.SelectedRecord.ID);
+				list.SelectedItem = 2;
+				list.SelectedItem = 3;
+				Assert.Equal(oldest.ID, list.SelectedRecord.ID);
+			}
+		}
+
+		[Fact]
+		public void ExportWritesTheFirstFiveTripsUnlessRegistered()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm main = new MainForm();
+				Database db = main.Database;
+				Location a = TestFolder.Place(db, "A", false);
+				Location b = TestFolder.Place(db, "B", false);
+				TestFolder.Trip(db, 100, 130, a.ID, b.ID);
+				for (int i = 1; i < 6; i++)
+					TestFolder.Trip(db, i, i);
+
+				ExportForm form = new ExportForm(main);
+				TestFolder.Call(form, "ExportForm_Load", form, EventArgs.Empty);
+				TestFolder.Field<ComboBox>(form, "cmbExportLocation").SelectedIndex = 0;
+				TestFolder.Call(form, "Next");
+
+				string file = Path.Combine(folder.Path, TestFolder.Field<Label>(form, "lblExportFile").Text);
+				string[] lines = File.ReadAllLines(file);
+				Assert.Equal(6, lines.Length);
+				string[] fields = lines[1].Split(';');
+				Assert.Equal(new[] { "100", "?", "130", "?", "30", "A, B", "" }, new[] { fields[2], fields[3], fields[6], fields[7], fields[8], fields[9], fields[10] });
+				Assert.Equal("", lines[2].Split(';')[9]);
+
+				Global.Registered = true;
+				TestFolder.Call(form, "Next");
+				Assert.Equal(7, File.ReadAllLines(file).Length);
+			}
+		}
+
+		private class Picker : TimePicker
+		{
+			public Picker()
+			{
+				Size = new Size(74, 20);
+				using (Bitmap bitmap = new Bitmap(74, 20))
+				using (Graphics g = Graphics.FromImage(bitmap))
+					OnPaint(new PaintEventArgs(g, ClientRectangle));
+			}
+
+			public void Tap(int x)
+			{
+				OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0));
+				OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0));
+			}
+
+			public string Time
+			{
+				get { return Hour + ":" + Minute; }
+			}
+		}
+
+		[Fact]
+		public void TheTimePickerStepsAQuarterHourAcrossHoursAndMidnight()
+		{
+			Picker picker = new Picker();
+			picker.Hour = 23;
+			picker.Minute = 53;
+			Assert.Equal("0:0", picker.Time);
+
+			picker.Tap(66);
+			Assert.Equal("23:45", picker.Time);
+			picker.Tap(50);
+			Assert.Equal("0:0", picker.Time);
+			picker.Tap(50);
+			Assert.Equal("0:15", picker.Time);
+			picker.Tap(10);
+			Assert.Equal("0:15", picker.Time);
+		}
+	}
+}
