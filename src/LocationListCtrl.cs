@@ -151,8 +151,8 @@ namespace Pocket_Logbook
 		private void RecalcScrollBar()
 		{
 			// The maximum is Length-1 while there are Length+1 rows. With a position of 0 the last
-			// row can still be reached.
-			m_scrollBar.Maximum = m_database.Locations.Length-1;
+			// row can still be reached. It is never below 0, which would push the position to -1.
+			m_scrollBar.Maximum = Math.Max(m_database.Locations.Length-1, 0);
 			m_scrollBar.LargeChange = Math.Max(m_visibleCount - 1, 1);
 			bool vis = m_scrollBar.Enabled;
 			// The count includes the extra "new location" row.
@@ -289,7 +289,7 @@ namespace Pocket_Logbook
 					{
 						while(m_scrollValue + m_visibleCount <= m_selItem)
 							m_scrollValue += m_visibleCount;
-						m_scrollValue = Math.Min(m_scrollValue, m_database.Locations.Length);
+						m_scrollValue = Math.Min(m_scrollValue, m_database.Locations.Length-1);
 					}
 					else if(m_selItem < m_scrollValue)
 					{
@@ -356,7 +356,8 @@ namespace Pocket_Logbook
                 m_database.DeleteLocation(SelectedLocation);
                 // Keeps the selection at the same row index, capped because the list now has one
                 // fewer row.
-                SelectedItem = Math.Min(x, m_database.Locations.Length-1);
+                SelectedItem = Math.Min(x, m_database.Locations.Length);
+                Invalidate();
             }
         }
 

@@ -39,6 +39,7 @@ namespace Pocket_Logbook
 				list.Add(new IconListEntry(formBase.LoadIcon(@"newentry.ico"), "Neue Fahrt", "Eine Fahrt eintragen"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"report.ico"), "Fahrten", "Fahrten ansehen und ändern"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"toexcel.ico"), "Export", "Fahrten in eine CSV-Datei"));
+				list.Add(new IconListEntry(formBase.LoadIcon(@"locations.ico"), "Orte", "Orte anlegen und ändern"));
 				formBase.AddIconLabel(lblFinish, "Beenden", formBase.LoadIcon(@"back.ico"), true, new EventHandler(Finish_Click));
 				formBase.AddIconLabel(lblNext, "Öffnen", formBase.LoadIcon(@"next.ico"), false, new EventHandler(Next_Click));
 			}
@@ -47,6 +48,7 @@ namespace Pocket_Logbook
 				list.Add(new IconListEntry(formBase.LoadIcon(@"newentry.ico"), "New trip", "Record a trip"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"report.ico"), "Trips", "View and edit the trips"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"toexcel.ico"), "Export", "Trips into a CSV file"));
+				list.Add(new IconListEntry(formBase.LoadIcon(@"locations.ico"), "Locations", "Add and change places"));
 				formBase.AddIconLabel(lblFinish, "Exit", formBase.LoadIcon(@"back.ico"), true, new EventHandler(Finish_Click));
 				formBase.AddIconLabel(lblNext, "Open", formBase.LoadIcon(@"next.ico"), false, new EventHandler(Next_Click));
 			}
@@ -212,6 +214,9 @@ namespace Pocket_Logbook
 					break;
 				case 2:
 					form = new ExportForm(this);
+					break;
+				case 3:
+					form = new LocationsForm(this);
 					break;
 				default:
 					return;

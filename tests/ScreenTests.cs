@@ -71,6 +71,53 @@ namespace Pocket_Logbook.Tests
 		}
 
 		[Fact]
+		public void TheLocationsScreenAddsAndRenamesAndKeepsTheHomeFlag()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm main = new MainForm();
+				LocationsForm form = new LocationsForm(main);
+				TextBox name = TestFolder.Field<TextBox>(form, "txtName");
+				CheckBox home = TestFolder.Field<CheckBox>(form, "chkHome");
+				name.Text = "Offise";
+				home.Checked = true;
+				TestFolder.Field<CheckBox>(form, "chkDefaultRoute").Checked = true;
+				TestFolder.Call(form, "Next");
+
+				Location office = main.Database.Locations.Single();
+				Assert.True(office.DefaultRoute);
+				Assert.Equal(office.ID, new Settings(folder.SettingsFile).DefaultLocation);
+
+				TestFolder.Call(form, "locations_Click", form, EventArgs.Empty);
+				Assert.Equal("Offise", name.Text);
+				Assert.True(home.Checked);
+				name.Text = "Office";
+				home.Checked = false;
+				TestFolder.Call(form, "Next");
+
+				Location renamed = main.Database.ReadLocations().Single();
+				Assert.Equal(new object[] { office.ID, "Office", true }, new object[] { renamed.ID, renamed.Name, renamed.DefaultRoute });
+				Assert.Equal(-1, new Settings(folder.SettingsFile).DefaultLocation);
+			}
+		}
+
+		[Fact]
+		public void EmptyListsPaint()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				Database db = new Database(folder.Path);
+				Control[] lists = { new EntryListCtrl(db), new LocationListCtrl(db, null, null) };
+				foreach (Control list in lists)
+				{
+					list.Size = new Size(200, 100);
+					using (Bitmap bitmap = new Bitmap(200, 100))
+						list.DrawToBitmap(bitmap, new Rectangle(0, 0, 200, 100));
+				}
+			}
+		}
+
+		[Fact]
 		public void TheTripsListShowsTheNewestFirst()
 		{
 			using (TestFolder folder = new TestFolder())
