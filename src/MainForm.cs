@@ -40,8 +40,7 @@ namespace Pocket_Logbook
 				list.Add(new IconListEntry(formBase.LoadIcon(@"report.ico"), "Fahrten", "Fahrten ansehen und ändern"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"toexcel.ico"), "Export", "Fahrten in eine CSV-Datei"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"locations.ico"), "Orte", "Orte anlegen und ändern"));
-				formBase.AddIconLabel(lblFinish, "Beenden", formBase.LoadIcon(@"back.ico"), true, new EventHandler(Finish_Click));
-				formBase.AddIconLabel(lblNext, "Öffnen", formBase.LoadIcon(@"next.ico"), false, new EventHandler(Next_Click));
+				list.Add(new IconListEntry(formBase.LoadIcon(@"settings.ico"), "Einstellungen", "Ordner der Datenbank"));
 			}
 			else
 			{
@@ -49,8 +48,7 @@ namespace Pocket_Logbook
 				list.Add(new IconListEntry(formBase.LoadIcon(@"report.ico"), "Trips", "View and edit the trips"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"toexcel.ico"), "Export", "Trips into a CSV file"));
 				list.Add(new IconListEntry(formBase.LoadIcon(@"locations.ico"), "Locations", "Add and change places"));
-				formBase.AddIconLabel(lblFinish, "Exit", formBase.LoadIcon(@"back.ico"), true, new EventHandler(Finish_Click));
-				formBase.AddIconLabel(lblNext, "Open", formBase.LoadIcon(@"next.ico"), false, new EventHandler(Next_Click));
+				list.Add(new IconListEntry(formBase.LoadIcon(@"settings.ico"), "Settings", "The database's folder"));
 			}
 		}
 
@@ -69,8 +67,6 @@ namespace Pocket_Logbook
 			this.lblSubtitle = new System.Windows.Forms.Label();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.lblList = new System.Windows.Forms.Label();
-			this.lblFinish = new System.Windows.Forms.Label();
-			this.lblNext = new System.Windows.Forms.Label();
 			// 
 			// lblTitle
 			// 
@@ -93,18 +89,8 @@ namespace Pocket_Logbook
 			// 
 			// lblList
 			// 
-			this.lblList.Location = new System.Drawing.Point(4, 48);
-			this.lblList.Size = new System.Drawing.Size(232, 192);
-			// 
-			// lblFinish
-			// 
-			this.lblFinish.Location = new System.Drawing.Point(4, 246);
-			this.lblFinish.Size = new System.Drawing.Size(110, 18);
-			// 
-			// lblNext
-			// 
-			this.lblNext.Location = new System.Drawing.Point(126, 246);
-			this.lblNext.Size = new System.Drawing.Size(110, 18);
+			this.lblList.Location = new System.Drawing.Point(4, 46);
+			this.lblList.Size = new System.Drawing.Size(232, 220);
 			// 
 			// MainForm
 			// 
@@ -114,8 +100,6 @@ namespace Pocket_Logbook
 			this.Controls.Add(this.lblSubtitle);
 			this.Controls.Add(this.panel1);
 			this.Controls.Add(this.lblList);
-			this.Controls.Add(this.lblFinish);
-			this.Controls.Add(this.lblNext);
 			this.KeyPreview = true;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -180,16 +164,6 @@ namespace Pocket_Logbook
 			}
 		}
 
-		private void Finish_Click(object sender, System.EventArgs e)
-		{
-			Close();
-		}
-
-		private void Next_Click(object sender, System.EventArgs e)
-		{
-			Next();
-		}
-
 		private void list_Click(object sender, System.EventArgs e)
 		{
 			Next();
@@ -218,6 +192,9 @@ namespace Pocket_Logbook
 				case 3:
 					form = new LocationsForm(this);
 					break;
+				case 4:
+					form = new SettingsForm(this);
+					break;
 				default:
 					return;
 			}
@@ -240,8 +217,6 @@ namespace Pocket_Logbook
 		private System.Windows.Forms.Label lblSubtitle;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.Label lblList;
-		private System.Windows.Forms.Label lblFinish;
-		private System.Windows.Forms.Label lblNext;
 		private IconListCtrl list;
 		private Database database;
 		private FormBase formBase;

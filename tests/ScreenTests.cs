@@ -31,6 +31,34 @@ namespace Pocket_Logbook.Tests
 		}
 
 		[Fact]
+		public void MovingTheDatabaseTakesItsTripsAlongAndKeepsAFolderThatHasOne()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				MainForm main = new MainForm();
+				Record trip = TestFolder.Trip(main.Database, 1, 2);
+				string card = folder.Sub("card");
+				main.Database.MoveTo(card);
+				Assert.False(File.Exists(Path.Combine(folder.Path, Database.DB_FILE)));
+				Assert.Equal(trip.ID, main.Database.Records.Single().ID);
+				TestFolder.Call(main, "OnClosed", EventArgs.Empty);
+
+				Global.Settings = new Settings(folder.SettingsFile);
+				MainForm again = new MainForm();
+				Assert.Equal(trip.ID, again.Database.Records.Single().ID);
+
+				string other = folder.Sub("other");
+				Database there = new Database(other);
+				TestFolder.Trip(there, 5, 6);
+				TestFolder.Trip(there, 6, 7);
+				there.Close();
+				again.Database.MoveTo(other);
+				Assert.Equal(2, again.Database.Records.Length);
+				Assert.False(File.Exists(Path.Combine(card, Database.DB_FILE)));
+			}
+		}
+
+		[Fact]
 		public void TheEditorSavesANewTripWithItsTickedStopsAndChangesASavedOne()
 		{
 			using (TestFolder folder = new TestFolder())
