@@ -179,8 +179,7 @@ namespace Pocket_Logbook
 			{
 				case 0:
 					Record record = new Record();
-					record.DateStart = DateTime.Now;
-					record.DateEnd = DateTime.Now;
+					record.DateStart = record.DateEnd = DateTime.Now;
 					form = new NewEntry1Form(this, record);
 					break;
 				case 1:

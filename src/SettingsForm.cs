@@ -40,8 +40,9 @@ namespace Pocket_Logbook
 			// The list shows the same entries as ExportForm's; folders holds the path of each.
 			this.cmbDbLocation.Items.Add(Global.IsGerman ? "Programmverzeichnis" : "Program directory");
 			this.folders.Add(Global.ProgramLocation);
-			this.cmbDbLocation.Items.Add(FileSystem.GetPersonalFolder());
-			this.folders.Add(FileSystem.GetPersonalFolder());
+			string personal = FileSystem.GetPersonalFolder();
+			this.cmbDbLocation.Items.Add(personal);
+			this.folders.Add(personal);
 			foreach(DirectoryInfo card in FileSystem.GetStorageCards()) {
 				this.cmbDbLocation.Items.Add(card.Name);
 				this.folders.Add(card.FullName);
