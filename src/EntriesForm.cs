@@ -187,6 +187,7 @@ namespace Pocket_Logbook
 			this.Font = ((System.Drawing.Font)(resources.GetObject("$this.Font")));
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Location = ((System.Drawing.Point)(resources.GetObject("$this.Location")));
+			this.KeyPreview = true;
 			this.MaximizeBox = false;
 			this.Menu = this.menu;
 			this.MinimizeBox = false;

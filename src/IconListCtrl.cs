@@ -106,6 +106,14 @@ namespace Pocket_Logbook
 		{
 		}
 
+		/// <summary>
+		/// The arrow keys move the selection, as on the handheld, instead of the focus.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+		}
+
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown (e);

@@ -55,6 +55,14 @@ namespace Pocket_Logbook.Util
 				base.OnClick(e);
 		}
 
+		/// <summary>
+		/// The arrow keys move the list's selection, as on the handheld, instead of the focus.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+		}
+
 		protected virtual void OnBeforeContextPopup(ContextPopupEventArgs e)
 		{
 			if (BeforeContextPopup != null)
