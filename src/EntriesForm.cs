@@ -71,6 +71,8 @@ namespace Pocket_Logbook
 		/// </summary>
 		protected override void Dispose(bool disposing) 
 		{
+			if (disposing && icon != null)
+				icon.Dispose();
 			base.Dispose(disposing);
 		}
 		#endregion

@@ -173,7 +173,7 @@ namespace Pocket_Logbook
 
 				m_rect.Y = rtop + 1;
 				m_rect.X = 4;
-				m_rect.Width = m_borderRect.Width - scrollBarWidth - 4 - 1;
+				m_rect.Width = m_borderRect.Width - 4 - 1;
 				m_rect.Height = m_itemHeight;
 				
 				TimeSpan difference = record.DateEnd.Subtract(record.DateStart);
@@ -287,9 +287,15 @@ namespace Pocket_Logbook
 		private void CreateMemoryBitmap()
 		{
 			// The bitmap and the scroll bar position are only rebuilt when the control size
-			// changes.
+			// changes, and the scroll bar range then follows the new row count.
 			if (m_bmp == null || m_bmp.Width != Width || m_bmp.Height != Height)
 			{
+				if (m_bmp != null)
+				{
+					m_graphics.Dispose();
+					m_bmp.Dispose();
+				}
+				m_scrollDirty = true;
 				m_bmp = new Bitmap(Width, Height);
 				m_graphics = Graphics.FromImage(m_bmp);
 				
@@ -378,7 +384,7 @@ namespace Pocket_Logbook
 				return;
 
 			TimeSpan difference = SelectedRecord.DateEnd.Subtract(SelectedRecord.DateStart);
-			string duration = String.Format("{0}:{1:00}", difference.Hours, difference.Minutes);
+			string duration = String.Format("{0}:{1:00}", (int) difference.TotalHours, difference.Minutes);
 
 			StringBuilder sb = new StringBuilder();
 			if (Global.IsGerman) 
@@ -408,10 +414,12 @@ namespace Pocket_Logbook
 			{
 				// Keeps the same display position after deletion, or moves to the new last trip
 				// when the last one went. If no trip remains, -1 is ignored by the setter and
-				// SelectedRecord returns null because the old index is out of range.
+				// SelectedRecord returns null because the old index is out of range. The scroll bar
+				// range follows the shorter list even when the setter leaves the index as it is.
 				int selIndex = SelectedItem;
 				m_database.DeleteRecord(SelectedRecord);
 				SelectedItem = Math.Min(selIndex, m_database.Records.Length - 1);
+				m_scrollDirty = true;
 				Invalidate();
 			}
 		}

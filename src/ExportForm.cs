@@ -66,6 +66,8 @@ namespace Pocket_Logbook
 
 		protected override void Dispose(bool disposing)
 		{
+			if(disposing && this.icon != null)
+				this.icon.Dispose();
 			base.Dispose(disposing);
 		}
 
@@ -421,20 +423,20 @@ namespace Pocket_Logbook
 						}
 					}
 
-					// Field order must match the header row above. Names and notes are not quoted,
-					// so a ';' inside them adds columns.
+					// Field order must match the header row above. Names and notes are quoted where
+					// needed (see CsvField), so a ';' inside them adds no columns.
 					stream.WriteLine(
 						trip.DateStart.ToShortDateString()      + ";" +
 						trip.DateStart.ToShortTimeString()      + ";" +
 						trip.KmStart                            + ";" +
-						((origin != null) ? origin.Name : "?")        + ";" +
+						CsvField((origin != null) ? origin.Name : "?")        + ";" +
 						trip.DateEnd.ToShortDateString()        + ";" +
 						trip.DateEnd.ToShortTimeString()        + ";" +
 						trip.KmEnd                              + ";" +
-						((destination != null) ? destination.Name : "?")+ ";" +
+						CsvField((destination != null) ? destination.Name : "?")+ ";" +
 						(trip.KmEnd - trip.KmStart)             + ";" +
-						via                                     + ";" +
-						trip.Notes);
+						CsvField(via)                           + ";" +
+						CsvField(trip.Notes));
 
 					this.progressBar.Value = i;
 					this.lblProgress.Text = (i+1) + "/" + total;
@@ -457,6 +459,17 @@ namespace Pocket_Logbook
 					stream.Close();
 				}
 			}
+		}
+
+		/// <summary>
+		/// A text that holds a ';', a quote or a line break is put in quotes, its quotes doubled,
+		/// so that it stays one field.
+		/// </summary>
+		private static string CsvField(string text)
+		{
+			if(text == null || text.IndexOfAny(new char[] { ';', '"', '\r', '\n' }) < 0)
+				return text;
+			return "\"" + text.Replace("\"", "\"\"") + "\"";
 		}
 		#endregion
 	}

@@ -198,7 +198,7 @@ namespace Pocket_Logbook
 
 				m_rect.Y = y+2;
 				m_rect.X = Const.ColText;
-				m_rect.Width = m_borderRect.Width - sbWidth - Const.ColText - 1;
+				m_rect.Width = m_borderRect.Width - Const.ColText - 1;
 				m_rect.Height = m_itemHeight;
 				g.DrawString(e.Text, m_fontText, selected ? m_brushSelText : m_brushTitle, m_rect);
 
@@ -254,10 +254,16 @@ namespace Pocket_Logbook
 			{
 				// This value is not used afterwards.
 				bool en = m_scrollBar.Enabled;
+				if(m_bmp != null)
+				{
+					m_graphics.Dispose();
+					m_bmp.Dispose();
+				}
 				m_bmp = new Bitmap(Width, Height);
 				m_graphics = Graphics.FromImage(m_bmp);
 				// The scroll bar is only moved and resized when the control size changes, which is
-				// also when the bitmap is rebuilt.
+				// also when the bitmap is rebuilt; its range then follows the new row count.
+				m_scrollDirty = true;
 				m_scrollBar.Left = Width - Const.ScrollBarWidth;
 				m_scrollBar.Top = 0;
 				m_scrollBar.Width = Const.ScrollBarWidth;

@@ -126,8 +126,8 @@ namespace Pocket_Logbook
 			base.OnBeforeContextPopup (e);
 			m_selItem = HitTest(e.X, e.Y);
 
-			// The delete menu is not offered for the "new location" row.
-			if(m_selItem == 0)
+			// The delete menu is not offered for the "new location" row, nor below the rows.
+			if(m_selItem <= 0)
 				e.Cancel = true;
 		}
 	
@@ -158,6 +158,8 @@ namespace Pocket_Logbook
 			// The count includes the extra "new location" row.
 			m_scrollBar.Enabled = m_visibleCount < m_database.Locations.Length+1;
 			m_forcedScroll = true;
+			// The list may have shrunk since the position was set.
+			m_scrollValue = Math.Min(m_scrollValue, m_scrollBar.Maximum);
 			m_scrollBar.Value = m_scrollValue;			// check range
 
 			if(!m_scrollBar.Enabled && Controls.Contains(m_scrollBar))
@@ -264,6 +266,11 @@ namespace Pocket_Logbook
 			if(m_bmp == null || m_bmp.Width != Width || m_bmp.Height != Height)
 			{
 				bool en = m_scrollBar.Enabled;
+				if(m_bmp != null)
+				{
+					m_graphics.Dispose();
+					m_bmp.Dispose();
+				}
 				m_bmp = new Bitmap(Width, Height);
 				m_graphics = Graphics.FromImage(m_bmp);
 				m_scrollBar.Left = Width - Const.ScrollBarWidth;

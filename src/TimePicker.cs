@@ -67,6 +67,7 @@ namespace Pocket_Logbook
 			g.DrawString(Text, Font, blackBrush, rect);
 
 			e.Graphics.DrawImage(bmp, 0, 0);
+			g.Dispose();
 		}
 
 		/// <summary>

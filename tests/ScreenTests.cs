@@ -130,29 +130,63 @@ namespace Pocket_Logbook.Tests
 		}
 
 		[Fact]
-		public void EmptyListsPaint()
+		public void ListsPaintEmptyAndShowTheirScrollBarOnceTooShort()
 		{
 			using (TestFolder folder = new TestFolder())
 			{
-				Database db = new Database(folder.Path);
-				Control[] lists = { new EntryListCtrl(db), new LocationListCtrl(db, null, null) };
+				MainForm main = new MainForm();
+				Control[] lists = { new EntryListCtrl(main.Database), new LocationListCtrl(main.Database, null, null) };
 				foreach (Control list in lists)
 				{
 					list.Size = new Size(200, 100);
-					using (Bitmap bitmap = new Bitmap(200, 100))
-						list.DrawToBitmap(bitmap, new Rectangle(0, 0, 200, 100));
+					TestFolder.Paint(list);
+				}
+
+				TestFolder.Trip(main.Database, 1, 2);
+				TestFolder.Trip(main.Database, 2, 3);
+				lists = new Control[] { new EntryListCtrl(main.Database), TestFolder.Field<IconListCtrl>(main, "list") };
+				foreach (Control list in lists)
+				{
+					list.Size = new Size(200, 300);
+					TestFolder.Paint(list);
+					Assert.False(TestFolder.Field<VScrollBar>(list, "m_scrollBar").Enabled);
+					list.Height = 40;
+					TestFolder.Paint(list);
+					Assert.True(TestFolder.Field<VScrollBar>(list, "m_scrollBar").Enabled);
 				}
 			}
 		}
 
 		[Fact]
-		public void TheTripsListShowsTheNewestFirst()
+		public void DeletingTheLastLocationSelectsTheRowAbove()
+		{
+			using (TestFolder folder = new TestFolder())
+			{
+				Database db = new Database(folder.Path);
+				TestFolder.Place(db, "A", false);
+				TestFolder.Place(db, "B", false);
+				LocationListCtrl places = new LocationListCtrl(db, null, null);
+				places.Size = new Size(200, 25);
+				TestFolder.Paint(places);
+				places.SelectedItem = 2;
+				TestFolder.Confirm(delegate { TestFolder.Call(places, "del_Click", places, EventArgs.Empty); });
+				TestFolder.Paint(places);
+				Assert.Equal("A", places.SelectedLocation.Name);
+				TestFolder.Confirm(delegate { TestFolder.Call(places, "del_Click", places, EventArgs.Empty); });
+				TestFolder.Paint(places);
+				Assert.Equal(0, places.SelectedItem);
+				Assert.Empty(db.Locations);
+			}
+		}
+
+		[Fact]
+		public void TheTripsListShowsTheNewestFirstAndDeletesTheChosenTrip()
 		{
 			using (TestFolder folder = new TestFolder())
 			{
 				Database db = new Database(folder.Path);
 				Record oldest = TestFolder.Trip(db, 0, 1);
-				TestFolder.Trip(db, 1, 2);
+				Record middle = TestFolder.Trip(db, 1, 2);
 				Record newest = TestFolder.Trip(db, 2, 3);
 
 				EntryListCtrl list = new EntryListCtrl(db);
@@ -162,6 +196,14 @@ namespace Pocket_Logbook.Tests
 				list.SelectedItem = 2;
 				list.SelectedItem = 3;
 				Assert.Equal(oldest.ID, list.SelectedRecord.ID);
+
+				list.Size = new Size(200, 40);
+				TestFolder.Paint(list);
+				list.SelectedItem = 0;
+				TestFolder.Confirm(delegate { TestFolder.Call(list, "del_Click", list, EventArgs.Empty); });
+				TestFolder.Paint(list);
+				Assert.Equal(middle.ID, list.SelectedRecord.ID);
+				Assert.Equal(1, TestFolder.Field<VScrollBar>(list, "m_scrollBar").Maximum);
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Pocket_Logbook;
 using Pocket_Logbook.Data;
 using Pocket_Logbook.Util;
@@ -65,6 +67,33 @@ namespace Pocket_Logbook.Tests
 		public static void Call(object target, string name, params object[] args)
 		{
 			target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+		}
+
+		/// <summary>
+		/// Runs a step that asks for confirmation and answers the box with OK.
+		/// </summary>
+		public static void Confirm(Action step)
+		{
+			Timer timer = new Timer();
+			timer.Tick += delegate
+			{
+				Button ok = null;
+				foreach (Form box in Application.OpenForms)
+					foreach (Control button in box.Controls)
+						if (button is Button && button.Text == "OK")
+							ok = (Button)button;
+				if (ok != null)
+					ok.PerformClick();
+			};
+			timer.Start();
+			step();
+			timer.Dispose();
+		}
+
+		public static void Paint(Control list)
+		{
+			using (Bitmap bitmap = new Bitmap(list.Width, list.Height))
+				list.DrawToBitmap(bitmap, new Rectangle(0, 0, list.Width, list.Height));
 		}
 
 		public void Dispose()

@@ -84,8 +84,14 @@ namespace Pocket_Logbook.Data
             {
                 File.Delete(path);
                 SqlCeEngine engine = new SqlCeEngine(ConnectionString);
-                engine.CreateDatabase();
-                engine.Dispose();
+                try
+                {
+                    engine.CreateDatabase();
+                }
+                finally
+                {
+                    engine.Dispose();
+                }
 
                 // If the connection cannot open, the file stays without tables.
                 if (!Open()) return;
@@ -307,6 +313,7 @@ namespace Pocket_Logbook.Data
             if (conn==null || conn.State!=ConnectionState.Open)
                 return null;
             records = new ArrayList();
+            SqlCeDataReader reader = null;
             try
             {
                 SqlCeCommand cmd = conn.CreateCommand();
@@ -323,7 +330,7 @@ namespace Pocket_Logbook.Data
                         "ORDER BY row_id DESC";
                 // Values are read by position, so the SELECT column order must match the reads
                 // below.
-                SqlCeDataReader reader = cmd.ExecuteReader();
+                reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     int i=0;
@@ -338,11 +345,16 @@ namespace Pocket_Logbook.Data
                     record.Notes = GetString(reader, i++);
                     records.Add(record);
                 }
-                reader.Close();
             }
             catch (SqlCeException e)
             {
                 HandleSqlException(e);
+            }
+            finally
+            {
+                // Also closed after an SQL error, so the reader does not stay open on the connection.
+                if (reader != null)
+                    reader.Close();
             }
 
             // The descending query order is replaced here: the result is ascending by ID.
@@ -522,12 +534,13 @@ namespace Pocket_Logbook.Data
             if (conn==null || conn.State!=ConnectionState.Open)
                 return null;
             locations = new ArrayList();
+            SqlCeDataReader reader = null;
             try
             {
                 SqlCeCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT row_id,name,default_route FROM locations";
 
-                SqlCeDataReader reader = cmd.ExecuteReader();
+                reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     int i=0;
@@ -537,11 +550,16 @@ namespace Pocket_Logbook.Data
                     loc.DefaultRoute = GetBool(reader, i++);
                     locations.Add(loc);
                 }
-                reader.Close();
             }
             catch (SqlCeException e)
             {
                 HandleSqlException(e);
+            }
+            finally
+            {
+                // Also closed after an SQL error, so the reader does not stay open on the connection.
+                if (reader != null)
+                    reader.Close();
             }
 
             locations.Sort(new LocationComparer());
@@ -717,20 +735,26 @@ namespace Pocket_Logbook.Data
 
             ArrayList list = new ArrayList();
 
+            SqlCeDataReader reader = null;
             try
             {
                 SqlCeCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT loc_id FROM via WHERE rec_id="+recordId;
-                SqlCeDataReader reader = cmd.ExecuteReader();
+                reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     list.Add(GetInt(reader, 0));
                 }
-                reader.Close();
             }
             catch (SqlCeException e)
             {
                 HandleSqlException(e);
+            }
+            finally
+            {
+                // Also closed after an SQL error, so the reader does not stay open on the connection.
+                if (reader != null)
+                    reader.Close();
             }
 
             return (int[])list.ToArray(typeof(int));

@@ -14,12 +14,13 @@ namespace Pocket_Logbook.Util
 		/// <summary>
 		/// The caller blanks its own title first, so that the hardware buttons, which Hotkeys.Grab
 		/// finds by window title, go to the dialog. When the dialog closes, the owner takes the
-		/// title back and grabs the buttons again.
+		/// title back and grabs the buttons again. The closed dialog is disposed, with its icons.
 		/// </summary>
 		public static DialogResult ShowDialog(Form dialog, Form owner)
 		{
 			DialogResult result = dialog.ShowDialog();
 			owner.Text = dialog.Text;
+			dialog.Dispose();
 			Hotkeys.Grab(owner.Text);
 			return result;
 		}
