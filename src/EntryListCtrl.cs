@@ -113,7 +113,7 @@ namespace Pocket_Logbook
 			// Two text lines plus 5 pixels. With a text height of 13 a row is 31 pixels, and a
 			// 200-pixel control holds 6 full rows.
 			m_itemHeight = m_textHeight * 2 + 5;
-			m_visibleCount = (int) Math.Floor((double) this.Height / (double) m_itemHeight);
+			m_visibleCount = (int) Math.Floor((double) this.Height / m_itemHeight);
 
 			if (this.m_scrollDirty)
 				this.RecalcScrollBar();
@@ -334,7 +334,6 @@ namespace Pocket_Logbook
 								m_scrollValue += m_visibleCount;
 
 							m_scrollValue = Math.Min(m_scrollValue, m_database.Records.Length - 1);					
-							m_scrollValue = m_scrollValue;
 							m_scrollDirty = true;					
 						}
 						else if (m_selItem < m_scrollValue)
@@ -344,7 +343,6 @@ namespace Pocket_Logbook
 								m_scrollValue -= m_visibleCount;
 
 							m_scrollValue = Math.Max(0, m_scrollValue);					
-							m_scrollValue = m_scrollValue;
 							m_scrollDirty = true;
 						}
 						

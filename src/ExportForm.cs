@@ -271,8 +271,8 @@ namespace Pocket_Logbook
 			this.Text = "LandetiaLog";
 			// The file name is fixed here at load time with today's date, e.g.
 			// Logbook_20240131.csv; Next() reads it back from this label.
-			this.lblExportFile.Text = Global.IsGerman ? this.lblExportFile.Text = "Fahrtenbuch_" + DateTime.Now.ToString("yyyyMMdd") + ".csv" :
-		    this.lblExportFile.Text = "Logbook_" + DateTime.Now.ToString("yyyyMMdd") + ".csv";
+			this.lblExportFile.Text = Global.IsGerman ? "Fahrtenbuch_" + DateTime.Now.ToString("yyyyMMdd") + ".csv" :
+		    "Logbook_" + DateTime.Now.ToString("yyyyMMdd") + ".csv";
 			if(Global.IsGerman)
 				this.cmbExportLocation.Items.Add("Programmverzeichnis");
 			else

@@ -35,11 +35,11 @@ namespace Pocket_Logbook
 			try
 			{
 				IntPtr hwnd = FindWindow(null, windowName);
-				SHSetAppKeyWndAssoc((int)Calendar, hwnd);
-				SHSetAppKeyWndAssoc((int)Contacts, hwnd);
-				SHSetAppKeyWndAssoc((int)Tasks,    hwnd);
-				SHSetAppKeyWndAssoc((int)Notes,    hwnd);
-				SHSetAppKeyWndAssoc((int)Recorder, hwnd);
+				SHSetAppKeyWndAssoc(Calendar, hwnd);
+				SHSetAppKeyWndAssoc(Contacts, hwnd);
+				SHSetAppKeyWndAssoc(Tasks,    hwnd);
+				SHSetAppKeyWndAssoc(Notes,    hwnd);
+				SHSetAppKeyWndAssoc(Recorder, hwnd);
 			}
 			catch(Exception)
 			{
@@ -54,11 +54,11 @@ namespace Pocket_Logbook
 		{
 			try
 			{
-				SHSetAppKeyWndAssoc((int)Calendar, IntPtr.Zero);
-				SHSetAppKeyWndAssoc((int)Contacts, IntPtr.Zero);
-				SHSetAppKeyWndAssoc((int)Tasks,    IntPtr.Zero);
-				SHSetAppKeyWndAssoc((int)Notes,    IntPtr.Zero);
-				SHSetAppKeyWndAssoc((int)Recorder, IntPtr.Zero);
+				SHSetAppKeyWndAssoc(Calendar, IntPtr.Zero);
+				SHSetAppKeyWndAssoc(Contacts, IntPtr.Zero);
+				SHSetAppKeyWndAssoc(Tasks,    IntPtr.Zero);
+				SHSetAppKeyWndAssoc(Notes,    IntPtr.Zero);
+				SHSetAppKeyWndAssoc(Recorder, IntPtr.Zero);
 			}
 			catch(Exception)
 			{

@@ -252,8 +252,6 @@ namespace Pocket_Logbook
 		{
 			if(m_bmp == null || m_bmp.Width != Width || m_bmp.Height != Height)
 			{
-				// This value is not used afterwards.
-				bool en = m_scrollBar.Enabled;
 				if(m_bmp != null)
 				{
 					m_graphics.Dispose();

@@ -154,7 +154,6 @@ namespace Pocket_Logbook
 			// row can still be reached. It is never below 0, which would push the position to -1.
 			m_scrollBar.Maximum = Math.Max(m_database.Locations.Length-1, 0);
 			m_scrollBar.LargeChange = Math.Max(m_visibleCount - 1, 1);
-			bool vis = m_scrollBar.Enabled;
 			// The count includes the extra "new location" row.
 			m_scrollBar.Enabled = m_visibleCount < m_database.Locations.Length+1;
 			m_forcedScroll = true;
@@ -265,7 +264,6 @@ namespace Pocket_Logbook
 		{
 			if(m_bmp == null || m_bmp.Width != Width || m_bmp.Height != Height)
 			{
-				bool en = m_scrollBar.Enabled;
 				if(m_bmp != null)
 				{
 					m_graphics.Dispose();

@@ -406,8 +406,7 @@ namespace Pocket_Logbook.Data
             cmd.CommandText = "SELECT @@IDENTITY FROM records";
             object o = cmd.ExecuteScalar();
             // The value arrives as SqlDecimal and is narrowed to int.
-            int newRowId =((System.Data.SqlTypes.SqlDecimal) o).ToSqlInt32().Value;
-            record.ID = newRowId;
+            record.ID = ((System.Data.SqlTypes.SqlDecimal) o).ToSqlInt32().Value;
             if (records!=null)
             {
                 records.Add(record);
@@ -714,9 +713,7 @@ namespace Pocket_Logbook.Data
             {
                 SqlCeCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT COUNT(*) FROM via WHERE loc_id="+location.ID;
-                Object obj = cmd.ExecuteScalar();
-                int j = (int)obj;
-                return j>0;
+                return (int)cmd.ExecuteScalar() > 0;
             }
             catch (SqlCeException e)
             {
