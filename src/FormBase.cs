@@ -36,36 +36,36 @@ namespace Pocket_Logbook
 		/// </summary>
 		public IconLabel AddIconLabel(Label label, string text, Image image, bool imageIsLeft, EventHandler onClick)
 		{
-			IconLabel label2 = new IconLabel(text, image, imageIsLeft);
+			IconLabel iconLabel = new IconLabel(text, image, imageIsLeft);
 
-			label2.Left   = label.Left;
-			label2.Top    = label.Top;
-			label2.Width  = label.Width;
-			label2.Height = label.Height;
+			iconLabel.Left   = label.Left;
+			iconLabel.Top    = label.Top;
+			iconLabel.Width  = label.Width;
+			iconLabel.Height = label.Height;
 
-			label.Parent.Controls.Add(label2);
+			label.Parent.Controls.Add(iconLabel);
 			label.Parent.Controls.Remove(label);
 
-			label2.Click += onClick;
+			iconLabel.Click += onClick;
 
-			return label2;
+			return iconLabel;
 		}
 
 		public IconLabel AddIconLabel(Label label, string text, Icon icon, bool imageIsLeft, EventHandler onClick)
 		{
-			IconLabel label2 = new IconLabel(text, icon, imageIsLeft);
+			IconLabel iconLabel = new IconLabel(text, icon, imageIsLeft);
 
-			label2.Left   = label.Left;
-			label2.Top    = label.Top;
-			label2.Width  = label.Width;
-			label2.Height = label.Height;
+			iconLabel.Left   = label.Left;
+			iconLabel.Top    = label.Top;
+			iconLabel.Width  = label.Width;
+			iconLabel.Height = label.Height;
 
-			label.Parent.Controls.Add(label2);
+			label.Parent.Controls.Add(iconLabel);
 			label.Parent.Controls.Remove(label);
 
-			label2.Click += onClick;
+			iconLabel.Click += onClick;
 
-			return label2;
+			return iconLabel;
 		}
 
 		#endregion

@@ -185,17 +185,17 @@ namespace Pocket_Logbook
 			for( ; i < m_visibleCount+1; i++)
 			{
 				idx = i + m_scrollValue;
-				Location l = null;
+				Location location = null;
 				if(idx == 0)
 				{
-					l = NEW_LOCATION;
+					location = NEW_LOCATION;
 				}
 				else
 				{
 					// Row idx shows Locations[idx-1], so the last valid row is Locations.Length.
 					if(idx > m_database.Locations.Length)
 						break;
-					l = m_database.Locations[idx-1];
+					location = m_database.Locations[idx-1];
 				}
 
 				// item
@@ -209,13 +209,13 @@ namespace Pocket_Logbook
 				m_rect.X = Const.Col1;
 				m_rect.Width = m_borderRect.Width - sbWidth - Const.Col1 - 1;
 				m_rect.Height = m_itemHeight;
-				m_graphics.DrawString(l.Name, m_fontText, selected ? m_brushSelText : idx==0 ? m_brushTitle : m_brushText, m_rect);
+				m_graphics.DrawString(location.Name, m_fontText, selected ? m_brushSelText : idx==0 ? m_brushTitle : m_brushText, m_rect);
 
 				// A default location below 0 means none is set. The home icon takes priority over
 				// the default-route icon.
-				if(Global.Settings.DefaultLocation >= 0 && Global.Settings.DefaultLocation == l.ID)
+				if(Global.Settings.DefaultLocation >= 0 && Global.Settings.DefaultLocation == location.ID)
 					m_graphics.DrawIcon(m_homeIcon, m_borderRect.Width - 20, y+2);
-				else if(l.DefaultRoute)
+				else if(location.DefaultRoute)
 					m_graphics.DrawIcon(m_viaIcon, m_borderRect.Width - 21, y+0);
 
 				y += m_itemHeight;
@@ -341,27 +341,27 @@ namespace Pocket_Logbook
 
 		private void del_Click(Object sender, EventArgs e)
 		{
-			Location l = SelectedLocation;
-			if(l == null)
+			Location location = SelectedLocation;
+			if(location == null)
 				return;
 		    // A place that any trip uses is refused before the user is asked to confirm.
-		    if(m_database.LocationInUse(l))
+		    if(m_database.LocationInUse(location))
 		    {
-				string s = Global.IsGerman ? "Dieser Ort wird verwendet und kann nicht gelöscht werden." : "This location is referenced and cannot be deleted.";
-				string s2 = Global.IsGerman ? "Hinweis" : "Note";
-				MessageBox.Show(s, s2, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+				string message = Global.IsGerman ? "Dieser Ort wird verwendet und kann nicht gelöscht werden." : "This location is referenced and cannot be deleted.";
+				string caption = Global.IsGerman ? "Hinweis" : "Note";
+				MessageBox.Show(message, caption, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 		        return;
 		    }
 			
-			string s3 = Global.IsGerman ? "Ort löschen?" : "Delete location?";
+			string question = Global.IsGerman ? "Ort löschen?" : "Delete location?";
             // Cancel is the default button, so a careless tap does not delete.
-            if (MessageBox.Show(s3, l.Name, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.OK)
+            if (MessageBox.Show(question, location.Name, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.OK)
             {
-                int x = SelectedItem;
+                int selIndex = SelectedItem;
                 m_database.DeleteLocation(SelectedLocation);
                 // Keeps the selection at the same row index, capped because the list now has one
                 // fewer row.
-                SelectedItem = Math.Min(x, m_database.Locations.Length);
+                SelectedItem = Math.Min(selIndex, m_database.Locations.Length);
                 Invalidate();
             }
         }

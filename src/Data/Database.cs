@@ -209,8 +209,7 @@ namespace Pocket_Logbook.Data
         {
             if (Global.Settings.DbPath == path)
                 return;
-            // oldPath holds the file's location in the target folder.
-            string oldPath = Path.Combine(path, DB_FILE);
+            string newPath = Path.Combine(path, DB_FILE);
             // The file must be closed before it can be moved or deleted.
             Close();
             try
@@ -218,10 +217,10 @@ namespace Pocket_Logbook.Data
                 Global.Settings.DbPath = path;
                 // A database already in the target folder is kept and becomes the active one; the
                 // current file is then deleted.
-                if (!File.Exists(oldPath))
-                    File.Move(this.path, oldPath);
+                if (!File.Exists(newPath))
+                    File.Move(this.path, newPath);
                 File.Delete(this.path);
-                this.path = oldPath;
+                this.path = newPath;
             }
             catch (Exception e)
             {
