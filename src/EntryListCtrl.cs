@@ -172,8 +172,8 @@ namespace Pocket_Logbook
 					g.FillRectangle(m_brushBack, 0, rtop, m_borderRect.Width, m_itemHeight);
 
 				m_rect.Y = rtop + 1;
-				m_rect.X = 4;
-				m_rect.Width = m_borderRect.Width - 4 - 1;
+				m_rect.X = Const.Col1;
+				m_rect.Width = m_borderRect.Width - Const.Col1 - 1;
 				m_rect.Height = m_itemHeight;
 				
 				TimeSpan difference = record.DateEnd.Subtract(record.DateStart);
