@@ -127,6 +127,9 @@ namespace Pocket_Logbook
 			// The bar is enabled, and kept in Controls, only when the trips do not fit; otherwise
 			// rows use the full width.
 			m_scrollBar.Enabled = (m_visibleCount < m_database.Records.Length);
+			// Once every trip fits, the list starts at the newest trip again.
+			if (!m_scrollBar.Enabled)
+				m_scrollValue = 0;
 			
 			// Setting Value raises ValueChanged, so this flag must be set first to keep that event
 			// from overwriting m_scrollValue.

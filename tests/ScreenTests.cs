@@ -204,6 +204,18 @@ namespace Pocket_Logbook.Tests
 				TestFolder.Paint(list);
 				Assert.Equal(middle.ID, list.SelectedRecord.ID);
 				Assert.Equal(1, TestFolder.Field<VScrollBar>(list, "m_scrollBar").Maximum);
+
+				// Scrolled by one row, a delete that leaves trips that all fit starts the list at
+				// the newest trip again.
+				Record newer = TestFolder.Trip(db, 3, 4);
+				list.Size = new Size(200, 70);
+				TestFolder.Paint(list);
+				TestFolder.Field<VScrollBar>(list, "m_scrollBar").Value = 1;
+				list.SelectedItem = 1;
+				TestFolder.Confirm(delegate { TestFolder.Call(list, "del_Click", list, EventArgs.Empty); });
+				TestFolder.Paint(list);
+				TestFolder.Call(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+				Assert.Equal(newer.ID, list.SelectedRecord.ID);
 			}
 		}
 
